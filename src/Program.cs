@@ -20,9 +20,9 @@ namespace Nhl94BinParser
         static int Main(string[] args)
         {
             string InputFile = GetArgument(args, "-i");
-        // The file name uses the text before the first dot, followed by the short date with
+        // The file name uses the input path less its extension, followed by the short date with
         // slashes replaced so it stays a valid file name.
-        string OutputFile = InputFile.Split('.')[0] + "-" + DateTime.Now.ToShortDateString().Replace("/", "-") + ".csv";
+        string OutputFile = Path.ChangeExtension(InputFile, null) + "-" + DateTime.Now.ToShortDateString().Replace("/", "-") + ".csv";
             // get file
             RomClass Rom = new RomClass(File.ReadAllBytes(InputFile));
     
@@ -108,8 +108,8 @@ namespace Nhl94BinParser
     }
             SW.Close();
 
-            // The method always returns 1.
-            return 1;
+            // The method returns 0 once the CSV is written.
+            return 0;
         }
 
     }
