@@ -214,7 +214,7 @@ namespace Nhl94BinParser
         {
             using (var fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
             {
-                fs.Write(byteArray, 0, this.Data.Length);
+                fs.Write(byteArray, 0, byteArray.Length);
             }
         }
     }
