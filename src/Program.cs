@@ -20,6 +20,7 @@ namespace Nhl94BinParser
         static int Main(string[] args)
         {
             string InputFile = GetArgument(args, "-i");
+            if (InputFile == null) { Console.Error.WriteLine("Usage: -i <rom file>"); return 1; }
         // The file name uses the input path less its extension, followed by the short date with
         // slashes replaced so it stays a valid file name.
         string OutputFile = Path.ChangeExtension(InputFile, null) + "-" + DateTime.Now.ToShortDateString().Replace("/", "-") + ".csv";
@@ -32,7 +33,7 @@ namespace Nhl94BinParser
             int TeamRosterVector = Convert.ToInt32("30E", 16);
 
             int OutVal = 0;
-            StreamWriter SW = new StreamWriter(OutputFile, false);
+            using StreamWriter SW = new StreamWriter(OutputFile, false);
             // There are two header rows: the first names the goalie columns and the second names
             // the skater columns.
             SW.Write("Goalie,First,Last,Team,Pos,JNo,Wgt,Agl,Spd,OfA,DfA,PkC,Lv0,GlH,Lv0,Lv0,StR,StL,GvR,GvL\r\n");
@@ -96,12 +97,13 @@ namespace Nhl94BinParser
                 for (int h = 0; h <= LoopTo; h++)
                 {
                     // Players are classified by their index: the first GoalieCount entries are
-                    // goalies, and the rest depend on GoalieCount + DefCount.
-                    string PosRole = h >= GoalieCount ? (h >= checked(GoalieCount + DefCount) ? "D" : "F") : "G";
+                    // goalies, the next DefCount are defenders and the rest are forwards.
+                    string PosRole = h >= GoalieCount ? (h >= checked(GoalieCount + DefCount) ? "F" : "D") : "G";
                     string FullName = (string)PlayerName[h];
-                    // The first name and last name are split at the first space.
+                    // The first name and last name are split at the first space; a name without
+                    // one is taken as the last name.
                     int spaceindex = FullName.IndexOf(" ");
-                    PlayerName[h] = FullName.Substring(0, spaceindex) + "," + FullName.Substring(checked(spaceindex + 1));
+                    PlayerName[h] = FullName.Substring(0, Math.Max(spaceindex, 0)) + "," + FullName.Substring(checked(spaceindex + 1));
                     SW.Write(OutVal.ToString() + "," + PlayerName[h] + "," + TeamNameStr + "," + PosRole + "," + PlayerData[h] + "\r\n");
                     OutVal += 1;
                 }

@@ -16,7 +16,7 @@ namespace Nhl94BinParser.Tests
             return at + 2 + text.Length + data.Length;
         }
 
-        // One goalie ("10.." in the goalie bytes), 1 in the defender nibble, records from +0x60.
+        // One goalie ("10.." in the goalie bytes), then one defender (the nibble), records from +0x60.
         private static void Roster(byte[] rom, int at, string team, params string[] players)
         {
             rom[at + 1] = 0x60;
@@ -57,10 +57,10 @@ namespace Nhl94BinParser.Tests
             Assert.Equal("Player,First,Last,Team,Pos,JNo,Wgt,Agl,Spd,OfA,DfA,ShP,ChK,H/F,StH,ShA,End,Rgh,Pas,Agr", rows[1]);
             const string data = ",1A,1,2,3,4,5,6,7,8,9,10,11,12,13,14";
             Assert.Equal("0,Ann,Goal,Boston,G" + data, rows[2]);
-            Assert.Equal("1,Bob,Orr,Boston,F" + data, rows[3]);
-            Assert.Equal("2,Cy,Dee Back,Boston,D" + data, rows[4]);
+            Assert.Equal("1,Bob,Orr,Boston,D" + data, rows[3]);
+            Assert.Equal("2,Cy,Dee Back,Boston,F" + data, rows[4]);
             Assert.Equal("3,Dan,Net,Chicago,G" + data, rows[5]);
-            Assert.Equal("79,Ed,Wing,Chicago,F" + data, rows[81]);
+            Assert.Equal("79,Ed,Wing,Chicago,D" + data, rows[81]);
         }
     }
 }
