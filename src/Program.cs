@@ -32,7 +32,7 @@ namespace Nhl94BinParser
             // This is a table of 4-byte roster addresses, one for each team, indexed by 4 * i.
             int TeamRosterVector = Convert.ToInt32("30E", 16);
 
-            int OutVal = 0;
+            int PlayerIndex = 0;
             using StreamWriter SW = new StreamWriter(OutputFile, false);
             // There are two header rows: the first names the goalie columns and the second names
             // the skater columns.
@@ -55,7 +55,7 @@ namespace Nhl94BinParser
                 ArrayList PlayerData = new ArrayList();
 
                 // set starting address
-                int CurrPlayerName = RosterAddress + Rom[RosterAddress, 2];
+                int PlayerRecordAddr = RosterAddress + Rom[RosterAddress, 2];
                 
                 // get total # of players in roster
                 int k = 0;
@@ -65,32 +65,32 @@ namespace Nhl94BinParser
                 do
                 {
                     // get vector to player name
-                    int VectorCount = Rom[CurrPlayerName, 2];
+                    int NameLength = Rom[PlayerRecordAddr, 2];
                     
                     // detect end of roster
-                    if (VectorCount == 2) { break; }
+                    if (NameLength == 2) { break; }
 
                     // run to next player header
-                    int PlayerDataCount = CurrPlayerName + VectorCount;
+                    int PlayerDataAddr = PlayerRecordAddr + NameLength;
 
                     // log player name
-                    PlayerName.Add((object)(Rom.GetStr(CurrPlayerName + 2, VectorCount - 2)));
+                    PlayerName.Add((object)(Rom.GetStr(PlayerRecordAddr + 2, NameLength - 2)));
                     // calculate next player in data table
-                    PlayerData.Add((object)(Rom.GetHex(PlayerDataCount, 1) + Rom.GetCsv(PlayerDataCount + 1, 7)));
+                    PlayerData.Add((object)(Rom.GetHex(PlayerDataAddr, 1) + Rom.GetCsv(PlayerDataAddr + 1, 7)));
                     // Skip past the name and the 8 data bytes (1 byte read as hex plus 7 bytes
                     // split into nibbles).
-                    CurrPlayerName += Rom[CurrPlayerName, 2] + 8;
+                    PlayerRecordAddr += Rom[PlayerRecordAddr, 2] + 8;
                     k += 1;
                 }
                 while (k <= 36);
 
                 // get number of letters in team name
-                int TeamNameAddr = CurrPlayerName + 2;
+                int TeamNameOffsetAddr = PlayerRecordAddr + 2;
                 // After the terminator, a 2-byte relative offset points to the team-name record,
                 // which has the same length-prefixed layout as player names.
-                int TeamNameLen = TeamNameAddr + Rom[TeamNameAddr, 2];
-                int TeamNameSize = Rom[TeamNameLen, 2];
-                string TeamNameStr = Rom.GetStr((TeamNameLen + 2), (TeamNameSize - 2));
+                int TeamNameRecordAddr = TeamNameOffsetAddr + Rom[TeamNameOffsetAddr, 2];
+                int TeamNameSize = Rom[TeamNameRecordAddr, 2];
+                string TeamNameStr = Rom.GetStr((TeamNameRecordAddr + 2), (TeamNameSize - 2));
 
                 // write to stream
                 int LoopTo = checked(PlayerName.Count - 1);
@@ -104,8 +104,8 @@ namespace Nhl94BinParser
                     // one is taken as the last name.
                     int spaceindex = FullName.IndexOf(" ");
                     PlayerName[h] = FullName.Substring(0, Math.Max(spaceindex, 0)) + "," + FullName.Substring(checked(spaceindex + 1));
-                    SW.Write(OutVal.ToString() + "," + PlayerName[h] + "," + TeamNameStr + "," + PosRole + "," + PlayerData[h] + "\r\n");
-                    OutVal += 1;
+                    SW.Write(PlayerIndex.ToString() + "," + PlayerName[h] + "," + TeamNameStr + "," + PosRole + "," + PlayerData[h] + "\r\n");
+                    PlayerIndex += 1;
                 }
     }
             SW.Close();
@@ -204,10 +204,10 @@ namespace Nhl94BinParser
                 int tempValue = Data[Index + i];
                 // The high nibble is written first and the low nibble second. For example, byte
                 // 0x4B appends ",4,11".
-                int unit = (int)Math.Floor((double)(tempValue / 16));
-                int tens = tempValue - (unit * 16);
+                int high = (int)Math.Floor((double)(tempValue / 16));
+                int low = tempValue - (high * 16);
 
-                value = value + "," + Convert.ToString(unit) + "," + Convert.ToString(tens);
+                value = value + "," + Convert.ToString(high) + "," + Convert.ToString(low);
             }
             return value;
         }
