@@ -28,9 +28,9 @@ namespace Nhl94BinParser
             RomClass Rom = new RomClass(File.ReadAllBytes(InputFile));
     
             // initialize variables
-            int TeamCount = Convert.ToInt32("32");
+            int TeamCount = 32;
             // This is a table of 4-byte roster addresses, one for each team, indexed by 4 * i.
-            int TeamRosterVector = Convert.ToInt32("30E", 16);
+            int TeamRosterVector = 0x30E;
 
             int PlayerIndex = 0;
             using StreamWriter SW = new StreamWriter(OutputFile, false);
@@ -48,7 +48,7 @@ namespace Nhl94BinParser
                 int GoalieCount = Rom.GetHex(RosterAddress + 80, 2).IndexOf("0");
 
                 // get # of defenders
-                int DefCount = checked((int)Math.Floor((double)(Rom[RosterAddress + 79, 1] / 0x10)));
+                int DefCount = Rom[RosterAddress + 79, 1] / 0x10;
 
                 // initialize public data lists
                 ArrayList PlayerName = new ArrayList();
@@ -74,9 +74,9 @@ namespace Nhl94BinParser
                     int PlayerDataAddr = PlayerRecordAddr + NameLength;
 
                     // log player name
-                    PlayerName.Add((object)(Rom.GetStr(PlayerRecordAddr + 2, NameLength - 2)));
+                    PlayerName.Add(Rom.GetStr(PlayerRecordAddr + 2, NameLength - 2));
                     // calculate next player in data table
-                    PlayerData.Add((object)(Rom.GetHex(PlayerDataAddr, 1) + Rom.GetCsv(PlayerDataAddr + 1, 7)));
+                    PlayerData.Add(Rom.GetHex(PlayerDataAddr, 1) + Rom.GetCsv(PlayerDataAddr + 1, 7));
                     // Skip past the name and the 8 data bytes (1 byte read as hex plus 7 bytes
                     // split into nibbles).
                     PlayerRecordAddr += Rom[PlayerRecordAddr, 2] + 8;
@@ -93,17 +93,16 @@ namespace Nhl94BinParser
                 string TeamNameStr = Rom.GetStr((TeamNameRecordAddr + 2), (TeamNameSize - 2));
 
                 // write to stream
-                int LoopTo = checked(PlayerName.Count - 1);
-                for (int h = 0; h <= LoopTo; h++)
+                for (int h = 0; h < PlayerName.Count; h++)
                 {
                     // Players are classified by their index: the first GoalieCount entries are
                     // goalies, the next DefCount are defenders and the rest are forwards.
-                    string PosRole = h >= GoalieCount ? (h >= checked(GoalieCount + DefCount) ? "F" : "D") : "G";
+                    string PosRole = h >= GoalieCount ? (h >= GoalieCount + DefCount ? "F" : "D") : "G";
                     string FullName = (string)PlayerName[h];
                     // The first name and last name are split at the first space; a name without
                     // one is taken as the last name.
                     int spaceindex = FullName.IndexOf(" ");
-                    PlayerName[h] = FullName.Substring(0, Math.Max(spaceindex, 0)) + "," + FullName.Substring(checked(spaceindex + 1));
+                    PlayerName[h] = FullName.Substring(0, Math.Max(spaceindex, 0)) + "," + FullName.Substring(spaceindex + 1);
                     SW.Write(PlayerIndex.ToString() + "," + PlayerName[h] + "," + TeamNameStr + "," + PosRole + "," + PlayerData[h] + "\r\n");
                     PlayerIndex += 1;
                 }
@@ -204,7 +203,7 @@ namespace Nhl94BinParser
                 int tempValue = Data[Index + i];
                 // The high nibble is written first and the low nibble second. For example, byte
                 // 0x4B appends ",4,11".
-                int high = (int)Math.Floor((double)(tempValue / 16));
+                int high = tempValue / 16;
                 int low = tempValue - (high * 16);
 
                 value = value + "," + Convert.ToString(high) + "," + Convert.ToString(low);
